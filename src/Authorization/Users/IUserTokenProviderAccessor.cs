@@ -1,0 +1,9 @@
+using Microsoft.AspNet.Identity;
+
+namespace EldaRo.Authorization.Users
+{
+    public interface IUserTokenProviderAccessor
+    {
+        IUserTokenProvider<TUser, long> GetUserTokenProviderOrNull<TUser>() where TUser : CalrivexSysUser<TUser>;
+    }
+}

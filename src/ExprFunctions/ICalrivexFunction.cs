@@ -1,0 +1,9 @@
+using EldaRo.Expr;
+
+namespace EldaRo.ExprFunctions
+{
+    public interface ICalrivexFunction
+    {
+        string Invoke(ExprObject exprObj);
+    }
+}

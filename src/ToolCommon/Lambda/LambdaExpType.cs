@@ -1,0 +1,22 @@
+using System.Linq.Expressions;
+using EldaRo.ToolCommon;
+using EldaRo.ToolCommon.Convert;
+using EldaRo.ToolCommon.Reflensions;
+
+namespace EldaRo.ToolCommon.Lambda
+{
+    /// <summary>
+    /// Lambda表达式的操作类型
+    /// </summary>
+    public enum LambdaExpType
+    {
+        Equal,
+        NotEqual,
+        Greater,
+        Less,
+        GreaterOrEqual,
+        LessOrEqual,
+        Contains,
+        NotContains,
+    }
+}

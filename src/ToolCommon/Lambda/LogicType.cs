@@ -1,0 +1,16 @@
+using System.Linq.Expressions;
+using EldaRo.ToolCommon;
+using EldaRo.ToolCommon.Convert;
+using EldaRo.ToolCommon.Reflensions;
+
+namespace EldaRo.ToolCommon.Lambda
+{
+    /// <summary>
+    /// 逻辑运算符
+    /// </summary>
+    public enum LogicType
+    {
+        And,
+        Or
+    }
+}

@@ -1,0 +1,7 @@
+namespace EldaRo.Zero.Configuration
+{
+    public interface ILanguageManagementConfig
+    {
+        void EnableDbLocalization();
+    }
+}
