@@ -15,7 +15,7 @@ namespace EldaRo.CalrivexBase
     {
         private string _value;
 
-        public CalrivexXmlNode(string pcName, string pcValue, int depth = -1)
+        public CalrivexXmlNode(string pcName, string pcValue = "", int depth = -1)
         {
             Name = pcName;
             Depth = depth;

@@ -10,6 +10,7 @@ namespace EldaRo.Expr
         Operator = 2,
         Variable = 3,
         Expression = 4,
-        Value = 5
+        Value = 5,
+        Unknown = 6
     }
 }

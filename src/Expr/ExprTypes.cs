@@ -12,6 +12,7 @@ namespace EldaRo.Expr
         DateAdd = 4,
         Bool = 5,
         Variable = 6,
-        Operator = 7
+        Operator = 7,
+        DateTime = 8
     }
 }

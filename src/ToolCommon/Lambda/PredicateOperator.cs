@@ -1,7 +1,5 @@
 using System.Linq.Expressions;
 using EldaRo.ToolCommon;
-using EldaRo.ToolCommon.Convert;
-using EldaRo.ToolCommon.Reflensions;
 
 namespace EldaRo.ToolCommon.Lambda
 {

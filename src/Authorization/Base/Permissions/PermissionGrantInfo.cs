@@ -30,7 +30,7 @@ namespace EldaRo.Authorization.Base.Permissions
         /// <summary>
         /// The enum is stored as its integer value.
         /// </summary>
-        public PermissionGrantInfo(string name, CalrivexBase.OperType operType, string dataKey, bool isGranted)
+        public PermissionGrantInfo(string name, OperType operType, string dataKey, bool isGranted)
             : this(name, (int)operType, dataKey, isGranted)
         {
         }

@@ -3,7 +3,6 @@ using Abp.Dependency;
 using Abp.Extensions;
 using EldaRo.Authorization.Users;
 using EldaRo.MultiTenancy;
-using EldaRo.CalrivexBase.Exceptions;
 
 namespace EldaRo.Authorization.Base.Users
 {
