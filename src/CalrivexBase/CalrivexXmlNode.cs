@@ -20,7 +20,7 @@ namespace EldaRo.CalrivexBase
             Name = pcName;
             Depth = depth;
             _value = StringHelper.FormatXml2Code(pcValue);
-            Id = StringHelper.ValI(StringHelper.GetRandom());
+            Id = StringHelper.ValI(StringHelper.GetRandom().Substring(1));
         }
 
         private int Id { get; }

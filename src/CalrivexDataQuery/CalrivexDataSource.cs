@@ -106,7 +106,7 @@ namespace EldaRo.CalrivexDataQuery
         public string DSName { get; }
         public CalrivexQuery GetData()
         {
-            return GetData(DataSourceId);
+            return Data = GetData(DataSourceId);
         }
 
         public CalrivexQuery GetData(string sourceId)
@@ -116,8 +116,7 @@ namespace EldaRo.CalrivexDataQuery
 
         public void SaveData()
         {
-            // Data is never assigned in this class, and GetData returns a new query without
-            // storing it.
+            // Saves the query that GetData() opened last.
             Data.SaveToXml();
         }
 

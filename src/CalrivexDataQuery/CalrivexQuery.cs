@@ -77,22 +77,17 @@ namespace EldaRo.CalrivexDataQuery
         {
             get
             {
-                if (_myDataTable != null)
-                {
-                    return _myDataTable;
-                }
-                // The loaded table is not stored in _myDataTable. While the field is unset, each
-                // access reads the file again and returns a separate DataTable, so edits made
-                // through one access are not visible through the next.
-                return GetDataTable(FilePath);
+                // The table is read from the file once and kept, so edits stay in it. A file that
+                // cannot be read leaves the query not opened.
+                return _myDataTable ?? (_myDataTable = GetDataTable(FilePath));
             }
             set => _myDataTable = value;
         }
 
         private DataTable GetDataTable(string filePath)
         {
-            var dt = XmlToData.CXmlFileToDataTable(filePath);
-            return dt;
+            var ds = XmlToData.CXmlFileToDataSet(filePath);
+            return ds != null && ds.Tables.Count > 0 ? ds.Tables[0] : null;
         }
 
         /// <summary>
@@ -1451,6 +1446,15 @@ namespace EldaRo.CalrivexDataQuery
         protected virtual void ApplyCustomDefaults()
         {
             ReplaceFieldValues(CustomDefaultColumns, CustomDefaultValues);
+        }
+
+        /// <summary>
+        ///     AddLinkQuery : field changes of this query cascade to the link's child query.
+        /// </summary>
+        /// <param name="poLinkQuery">Link to the child query.</param>
+        public void AddLinkQuery(CalrivexLinkQuery poLinkQuery)
+        {
+            LinkQueries.Add(poLinkQuery);
         }
 
         private void CascadeValuesToChild(DataRow poParentRow, string pcColumn, string pcNewValue, string pcOldValue)

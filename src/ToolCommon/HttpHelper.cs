@@ -40,6 +40,8 @@ namespace EldaRo.ToolCommon
                     LogHelper.LogWarn(typeof(HttpHelper), "[CallBackUrl]-[" + callBackUrl + "]-[ " + passEncode64 + "]");
                 }
 
+                // The body goes last: once it is written, headers set on the request are not sent.
+                RequestWriteData(ref request, dataStr);
                 result = GenerateWebResponse(request);
             }
             catch (Exception ex)
@@ -80,6 +82,8 @@ namespace EldaRo.ToolCommon
                         }
                     }
                 }
+                // The body goes last: once it is written, headers set on the request are not sent.
+                RequestWriteData(ref request, dataStr);
                 result = GenerateWebResponse(request);
             }
             catch (Exception ex)
@@ -103,6 +107,8 @@ namespace EldaRo.ToolCommon
             {
                 request = GeneratePostWebRequest(url, dataStr, contentType);
                 request=headerFunc(request);
+                // The body goes last: once it is written, headers set on the request are not sent.
+                RequestWriteData(ref request, dataStr);
                 result = GenerateWebResponse(request);
             }
             catch (Exception ex)
@@ -250,7 +256,6 @@ namespace EldaRo.ToolCommon
             req.ServicePoint.Expect100Continue = false;
             HttpRequestCachePolicy noCachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
             req.CachePolicy = noCachePolicy;
-            RequestWriteData(ref req, dataStr);
             return req;
         }
 

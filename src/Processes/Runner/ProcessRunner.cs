@@ -33,7 +33,7 @@ namespace EldaRo.Processes.Runner
 
             if (lbResult)
             {
-                if (_process.ProcessScript != "")
+                if (!StringHelper.IsEmpty(_process.ProcessScript))
                 {
                     CalrivexXmlNode loProcessXmlNode = CalrivexXmlNode.ParseGenericXml(poProcess.ProcessScript);
                     if (loProcessXmlNode != null)
@@ -66,7 +66,8 @@ namespace EldaRo.Processes.Runner
                 else
                 {
                     // Without a script, the process is handed to an external runner class that
-                    // must implement IProcessRunner.
+                    // must implement IProcessRunner. The process fails unless that runner succeeds.
+                    SetValue(PdStmtType.ProcResult.VariableName, "0", false);
                     object loInstance = AssemblyHelper.CreateInstance(_process.ProcessClass, _process.ProcessLib);
                     if (loInstance == null)
                     {
@@ -79,7 +80,11 @@ namespace EldaRo.Processes.Runner
                     else
                     {
                         IProcessRunner loRunner = (IProcessRunner)loInstance;
-                        if (!loRunner.Run(_process, pcParameterMappings))
+                        if (loRunner.Run(_process, pcParameterMappings))
+                        {
+                            SetValue(PdStmtType.ProcResult.VariableName, "1", false);
+                        }
+                        else
                         {
                             LogHelper.LogError(typeof(ProcessRunner), loRunner.ErrorMessage);
                         }

@@ -58,14 +58,15 @@ namespace EldaRo.ToolCommon.FileHelpers
             return CXmlToDataSet(xmlStr).Tables[0];
         }
         /// <summary>
-        /// xmlFilePath is a virtual path. MapPath runs outside the try, so a missing HttpContext or
-        /// a bad path throws to the caller instead of returning null.
+        /// A rooted xmlFilePath is read as it is; any other is a virtual path. MapPath runs outside
+        /// the try, so a missing HttpContext or a bad virtual path throws to the caller instead of
+        /// returning null.
         /// </summary>
         public static DataSet CXmlFileToDataSet(this string xmlFilePath)
         {
             if (!String.IsNullOrEmpty(xmlFilePath))
             {
-                string filePath = HttpContext.Current.Server.MapPath(xmlFilePath);
+                string filePath = Path.IsPathRooted(xmlFilePath) ? xmlFilePath : HttpContext.Current.Server.MapPath(xmlFilePath);
                 StringReader stringReader = null;
                 XmlTextReader xmlReader = null;
                 try
