@@ -29,7 +29,8 @@ namespace EldaRo.ExprFunctions.Functions
             var loParam = exprObj.GetChild(0);
             if (loParam != null)
             {
-                var loType = EvalExpr.GetExprTypes(loParam);
+                // The text decides, not the node, so a quoted number is a year too.
+                var loType = EvalExpr.GetExprTypes(loParam.Expr);
                 // A number is the year itself, as in GETFDY('2015'). Anything else is parsed as a
                 // date and its year is used. With no argument, the current year applies.
                 if (loType == ExprTypes.Integer || loType == ExprTypes.Decimal)
