@@ -1,6 +1,7 @@
 using System.Linq;
 using log4net.Appender;
 using log4net.Config;
+using log4net.Core;
 
 namespace EldaRo.Tests
 {
@@ -20,6 +21,8 @@ namespace EldaRo.Tests
         public static void Start()
         {
         }
+
+        public static LoggingEvent[] Events => Appender.GetEvents();
 
         public static bool Contains(string text)
         {

@@ -20,7 +20,8 @@ namespace EldaRo.ToolCommon.FileHelpers
             {
                 MemoryStream stream = new MemoryStream();
 
-                xmltext = new XmlTextWriter(stream, Encoding.UTF8);
+                // No byte order mark, so the text starts with the XML itself.
+                xmltext = new XmlTextWriter(stream, new UTF8Encoding(false));
                 xmlDS.WriteXml(xmltext);
                 int count = (int)stream.Length;
                 byte[] arr = new byte[count];
