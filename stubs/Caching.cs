@@ -14,8 +14,6 @@ namespace Abp.Runtime.Caching
 
     public interface ICache
     {
-        string Name { get; }
-
         /// <summary>
         /// Returns the value stored under key; on a miss, stores and returns what the factory gives.
         /// </summary>
@@ -73,11 +71,11 @@ namespace Abp.Runtime.Caching
         /// <summary>The clock the caches read; a caller may replace it.</summary>
         public Func<DateTime> Now { get; set; } = () => DateTime.UtcNow;
 
-        public TimeSpan DefaultSlidingExpireTime { get; set; } = TimeSpan.FromHours(1);
+        private static readonly TimeSpan DefaultSlidingExpireTime = TimeSpan.FromHours(1);
 
         public ICache GetCache(string name)
         {
-            return _caches.GetOrAdd(name, n => new InMemoryCache(n, this));
+            return _caches.GetOrAdd(name, n => new InMemoryCache(this));
         }
 
         private class InMemoryCache : ICache
@@ -85,13 +83,10 @@ namespace Abp.Runtime.Caching
             private readonly ConcurrentDictionary<string, Entry> _entries = new ConcurrentDictionary<string, Entry>();
             private readonly InMemoryCacheManager _manager;
 
-            public InMemoryCache(string name, InMemoryCacheManager manager)
+            public InMemoryCache(InMemoryCacheManager manager)
             {
-                Name = name;
                 _manager = manager;
             }
-
-            public string Name { get; }
 
             public object Get(string key, Func<string, object> factory)
             {
@@ -111,7 +106,7 @@ namespace Abp.Runtime.Caching
                 _entries[key] = new Entry
                 {
                     Value = value,
-                    Sliding = slidingExpireTime ?? _manager.DefaultSlidingExpireTime,
+                    Sliding = slidingExpireTime ?? DefaultSlidingExpireTime,
                     LastAccess = _manager.Now()
                 };
             }

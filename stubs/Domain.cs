@@ -32,14 +32,10 @@ namespace Abp.Domain.Entities.Auditing
 {
     public abstract class CreationAuditedEntity<TPrimaryKey> : Entity<TPrimaryKey>
     {
-        public virtual DateTime CreationTime { get; set; } = DateTime.Now;
-        public virtual long? CreatorUserId { get; set; }
     }
 
     public abstract class AuditedEntity<TPrimaryKey> : CreationAuditedEntity<TPrimaryKey>
     {
-        public virtual DateTime? LastModificationTime { get; set; }
-        public virtual long? LastModifierUserId { get; set; }
     }
 }
 

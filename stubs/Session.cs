@@ -71,8 +71,6 @@ namespace Abp.Runtime.Session
 
     public class SessionOverride
     {
-        public int? TenantId { get; set; }
-        public long? UserId { get; set; }
     }
 
     public abstract class AbpSessionBase : IAbpSession

@@ -93,9 +93,9 @@ namespace EldaRo.Tests
             var runner = new ProcessRunner();
             var program = File.Exists("/bin/true") ? "/bin/true" : "/usr/bin/true";
 
-            Assert.True(ProcessMethods.RunApplication(runner, CalrivexXmlNode.ParseGenericXml(
+            Assert.True(ProcessMethods.RunOneStatement(runner, CalrivexXmlNode.ParseGenericXml(
                 "<PdRunApplication><FileName>" + program + "</FileName><WaitForResult>Y</WaitForResult></PdRunApplication>")));
-            Assert.False(ProcessMethods.RunApplication(runner, CalrivexXmlNode.ParseGenericXml(
+            Assert.False(ProcessMethods.RunOneStatement(runner, CalrivexXmlNode.ParseGenericXml(
                 "<PdRunApplication><FileName>/no/such/program</FileName></PdRunApplication>")));
             Assert.True(TestLog.Contains("/no/such/program——File not found."));
         }
