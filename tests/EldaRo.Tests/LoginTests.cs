@@ -116,16 +116,16 @@ namespace EldaRo.Tests
         }
 
         [Fact]
-        public void An_external_source_creates_its_user_then_updates_it()
+        public async Task An_external_source_creates_its_user_then_updates_it()
         {
             var first = _manager.Login("dir-user", "dir-pass", "acme");
 
             Assert.Equal(CalrivexLoginResultType.Success, first.Result);
             Assert.Equal(1, first.User.TenantId);
-            Assert.Equal("dir@example.com", _users.FirstOrDefaultAsync(u => u.UserName == "dir-user").Result.EmailAddress);
+            Assert.Equal("dir@example.com", (await _users.FirstOrDefaultAsync(u => u.UserName == "dir-user")).EmailAddress);
 
             Assert.Equal(CalrivexLoginResultType.Success, Login("dir-user", "dir-pass"));
-            Assert.Equal("updated@example.com", _users.FirstOrDefaultAsync(u => u.UserName == "dir-user").Result.EmailAddress);
+            Assert.Equal("updated@example.com", (await _users.FirstOrDefaultAsync(u => u.UserName == "dir-user")).EmailAddress);
             Assert.Equal(CalrivexLoginResultType.InvalidPassword, Login("dir-user", "other"));
         }
     }
