@@ -51,10 +51,7 @@ namespace Abp.Runtime.Remoting
     {
         public DataContextAmbientScopeProvider(IAmbientDataContext dataContext)
         {
-            DataContext = dataContext;
         }
-
-        public IAmbientDataContext DataContext { get; }
     }
 }
 
@@ -77,12 +74,7 @@ namespace Abp.Runtime.Session
     {
         protected AbpSessionBase(IMultiTenancyConfig multiTenancy, Abp.Runtime.IAmbientScopeProvider<SessionOverride> sessionOverrideScopeProvider)
         {
-            MultiTenancy = multiTenancy;
-            SessionOverrideScopeProvider = sessionOverrideScopeProvider;
         }
-
-        protected IMultiTenancyConfig MultiTenancy { get; }
-        protected Abp.Runtime.IAmbientScopeProvider<SessionOverride> SessionOverrideScopeProvider { get; }
 
         public abstract long? UserId { get; }
         public abstract int? TenantId { get; }
