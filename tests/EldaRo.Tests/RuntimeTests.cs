@@ -80,7 +80,8 @@ namespace EldaRo.Tests
                 new Claim(CalrivexClaimTypes.UserName, "ann"), new Claim(CalrivexClaimTypes.RealName, "Ann Lee"),
                 new Claim(CalrivexClaimTypes.EmailAddress, "ann@acme.example"), new Claim(CalrivexClaimTypes.UserType, "12"),
                 new Claim(CalrivexClaimTypes.AccountType, "abc"), new Claim(CalrivexClaimTypes.UserRoles, "admin||user|"),
-                new Claim(CalrivexClaimTypes.UserRoleIds, "1|2"), new Claim(CalrivexClaimTypes.RememberMe, "true"));
+                new Claim(CalrivexClaimTypes.UserRoleIds, "1|2"), new Claim(CalrivexClaimTypes.RememberMe, "true"),
+                new Claim(CalrivexClaimTypes.ExpireTime, "2027-01-02T03:04:05+00:00"));
 
             Assert.Equal("ann|Ann Lee|ann@acme.example|", string.Join("|", session.UserName, session.RealName, session.EmailAddress, session.PhoneNumber));
             Assert.Equal(12, session.UserType);
@@ -90,7 +91,8 @@ namespace EldaRo.Tests
             Assert.Equal("ann", session.GetUserName());
             Assert.Equal(12, session.GetUserType());
             Assert.True(session.GetRememberMe());
-            Assert.Null(session.GetExpireTime());
+            Assert.Equal(new DateTimeOffset(2027, 1, 2, 3, 4, 5, TimeSpan.Zero), session.GetExpireTime());
+            Assert.Null(Session().GetExpireTime());
             Assert.Equal(new[] { "1|2" }, session.GetUserRoleIdList());
             Assert.True(session.IsUser(new AppUser { Id = 7, TenantId = 2 }));
             Assert.False(session.IsUser(new AppUser { Id = 7, TenantId = null }));

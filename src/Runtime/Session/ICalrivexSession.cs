@@ -153,7 +153,9 @@ namespace EldaRo.Runtime.Session
         }
         public static DateTimeOffset? GetExpireTime(this ICalrivexSession session)
         {
-            return GetClaimValue<DateTimeOffset>(session, CalrivexClaimTypes.ExpireTime);
+            // Convert.ChangeType cannot make a DateTimeOffset, so the claim's text is parsed.
+            var value = GetClaimValue(session, CalrivexClaimTypes.ExpireTime);
+            return value == "" ? (DateTimeOffset?)null : DateTimeOffset.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
