@@ -118,9 +118,37 @@ namespace EldaRo.Expr
 
         public static string Evaluate(string exprStr, Hashtable variableValueDic)
         {
-            // Placeholders are replaced as text before parsing, so a substituted value holding
-            // operators or quotes becomes part of the formula.
-            return Evaluate(TransVariable(exprStr, variableValueDic));
+            // The formula is parsed first and values go into its variable nodes, so a value
+            // holding operators or quotes stays one value.
+            string retValue = exprStr;
+            try
+            {
+                ExprObject oExpr = new ExprObject(exprStr, ExprElements.Expression);
+                if (EvalExpr.Parse(oExpr, true))
+                {
+                    TransVariable(oExpr, variableValueDic);
+                    retValue = EvalExpr.Evaluate(oExpr);
+                }
+            }
+            catch (Exception)
+            {
+                // ignored
+            }
+            return retValue;
+        }
+
+        private static void TransVariable(ExprObject exprObj, Hashtable variableValueDic)
+        {
+            foreach (ExprObject eachNode in exprObj.ChildNodes)
+            {
+                string strValue = eachNode.ElementType == ExprElements.Variable ? GetVariableValue(eachNode.Expr, variableValueDic) : null;
+                if (strValue != null)
+                {
+                    eachNode.Expr = strValue;
+                    eachNode.ElementType = ExprElements.Value;
+                }
+                TransVariable(eachNode, variableValueDic);
+            }
         }
 
         public static ExprElements GetElementType(string expression)
@@ -321,9 +349,7 @@ namespace EldaRo.Expr
                     string strValue = GetVariableValue(eachVariable, variableValueDic);
                     if (strValue != null)
                     {
-                        // Plain string replace, so replacing "@a" also changes the start of a
-                        // longer "@ab" unless that one was replaced first.
-                        retValue = retValue.Replace(eachVariable, strValue);
+                        retValue = ReplaceVariable(retValue, eachVariable, strValue);
                     }
                 }
             }
@@ -331,22 +357,30 @@ namespace EldaRo.Expr
         }
 
         /// <summary>
-        /// Unlike TransVariable, an unknown variable is passed to Replace with a null value, which
-        /// removes it from the text.
+        /// Only "@@" globals are replaced. Unlike TransVariable, an unknown global is replaced
+        /// with a null value, which removes it from the text.
         /// </summary>
         public static string TransGlobalVariable(string exprStr, Hashtable variableValueDic)
         {
             string retValue = exprStr;
-            ArrayList arrVariable = GetVariablesInString(exprStr);
+            ArrayList arrVariable = GetStringVariables(exprStr, "@@");
             if (arrVariable != null)
             {
                 foreach (string eachVariable in arrVariable)
                 {
                     string strValue = GetVariableValue(eachVariable, variableValueDic);
-                    retValue = retValue.Replace(eachVariable, strValue);
+                    retValue = ReplaceVariable(retValue, eachVariable, strValue);
                 }
             }
             return retValue;
+        }
+
+        /// <summary>
+        /// Replaces whole names only, so "@a" leaves "@ab" and "@@a" alone.
+        /// </summary>
+        private static string ReplaceVariable(string exprStr, string variable, string value)
+        {
+            return Regex.Replace(exprStr, "(?<![_@a-zA-Z0-9])" + Regex.Escape(variable) + "(?![_a-zA-Z0-9])", m => value);
         }
 
         /// <summary>
@@ -615,9 +649,21 @@ namespace EldaRo.Expr
                             continue;
                         }
                     }
-                    // The sign is prefixed as text, so "-(2+3)" gives an Expression child whose
-                    // text starts with "-".
-                    eachElement.Expr = negativeSymbol + eachElement.Expr;
+                    if (negativeSymbol != "" && eachElement.ElementType != ExprElements.Value && eachElement.ElementType != ExprElements.String)
+                    {
+                        // A signed group, function or variable becomes "0 - element", so the sign
+                        // outlasts the reduction of the element to its value.
+                        ExprObject negated = new ExprObject(negativeSymbol + eachElement.Expr, ExprElements.Expression);
+                        negated.AddChild(new ExprObject("0", ExprElements.Value));
+                        negated.AddChild(new ExprObject("-", ExprElements.Operator));
+                        negated.AddChild(eachElement);
+                        eachElement = negated;
+                    }
+                    else
+                    {
+                        // A sign before a number is prefixed as text, so "-5" stays one value.
+                        eachElement.Expr = negativeSymbol + eachElement.Expr;
+                    }
                     exprObj.AddChild(eachElement);
                     negativeSymbol = "";
                     oLastElement = eachElement;

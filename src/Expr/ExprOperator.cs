@@ -159,9 +159,9 @@ namespace EldaRo.Expr
             ExprObject loRtn;
             var loVt1 = EvalExpr.GetExprTypes(poVar1);
             var loVt2 = EvalExpr.GetExprTypes(poVar2);
-            // Only Date, not DateTime, minus an offset uses date arithmetic here. The offset is
-            // negated by prefixing "-", so "3" becomes "-3".
-            if (loVt1 == ExprTypes.Date && loVt2 == ExprTypes.DateAdd)
+            // A Date or DateTime minus an offset uses date arithmetic. The offset is negated by
+            // prefixing "-", so "3" becomes "-3".
+            if ((loVt1 == ExprTypes.Date || loVt1 == ExprTypes.DateTime) && loVt2 == ExprTypes.DateAdd)
             {
                 loRtn = new ExprObject(EvalExpr.AddDays(poVar1.Expr.StrToDt(), "-" + poVar2.Expr).DtToStr(), ExprElements.Value);
             }
@@ -322,10 +322,9 @@ namespace EldaRo.Expr
         {
             string llMatch = "FALSE";
             var lcStr = poVar1.Expr;
-            // "." must be escaped first, because the later replacements insert "." and ".*" that
-            // have to stay wildcards. "_" matches one character and "*" matches any run, e.g.
-            // "A_C*.txt" becomes "A.C.*\.txt".
-            var lcPattern = poVar2.Expr.Trim().Replace(".", @"\.").Replace("_", ".").Replace("*", ".*");
+            // The pattern is escaped first, so only the wildcards are special: "_" matches one
+            // character and "*" matches any run, e.g. "A_C*.txt" becomes "A.C.*\.txt".
+            var lcPattern = Regex.Escape(poVar2.Expr.Trim()).Replace("_", ".").Replace(@"\*", ".*");
             var match = Regex.Match(lcStr, lcPattern);
             // The match must start at 0 and cover the whole string, so "abc" like "b" is FALSE.
             // Matching is case-sensitive.

@@ -119,8 +119,10 @@ namespace EldaRo.ExprFunctions
             // resource is missing, the result is null.
             const string lcFrom = "EldaRo.ExprFunctions.Functions.function.xml";
             var xmlDoc = new XmlDocument();
-            Stream loStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(lcFrom);
-            if (loStream != null) xmlDoc.Load(loStream);
+            using (Stream loStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(lcFrom))
+            {
+                if (loStream != null) xmlDoc.Load(loStream);
+            }
             // The root element is taken to be the document's last child, after any declaration.
             return !xmlDoc.HasChildNodes ? null : xmlDoc.LastChild;
         }

@@ -22,11 +22,13 @@ namespace EldaRo.Processes
             // embedded resource, makes the stream null.
             const string lcResource = "EldaRo.Processes.ProcessInfos.Process.xml";
             XmlDocument loXmlDoc = new XmlDocument();
-            var loReader = Assembly.GetExecutingAssembly().GetManifestResourceStream(lcResource);
-            // A missing resource leaves the document empty, so the method returns null instead of
-            // throwing.
-            if (loReader != null)
-                loXmlDoc.Load(loReader);
+            using (var loReader = Assembly.GetExecutingAssembly().GetManifestResourceStream(lcResource))
+            {
+                // A missing resource leaves the document empty, so the method returns null instead
+                // of throwing.
+                if (loReader != null)
+                    loXmlDoc.Load(loReader);
+            }
             if (!loXmlDoc.HasChildNodes)
                 return null;
             // Uses the last top-level node, so a leading XML declaration is skipped. The process

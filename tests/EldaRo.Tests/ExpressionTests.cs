@@ -44,6 +44,9 @@ namespace EldaRo.Tests
         [InlineData("'abc' like 'a*'", "TRUE")]
         [InlineData("'abc' like 'a_c'", "TRUE")]
         [InlineData("'abc' like 'b'", "FALSE")]
+        [InlineData("'(a)' like '(a)'", "TRUE")]
+        [InlineData("-(2+3)*2", "-10")]
+        [InlineData("-GETDAY('2024-02-29')", "-29")]
         [InlineData("(1+2", "(1+2")]
         public void Evaluate_follows_precedence_types_and_operators(string formula, string expected)
         {
@@ -60,6 +63,11 @@ namespace EldaRo.Tests
             };
 
             Assert.Equal("12.5", EvalExpr.Evaluate("@Qty * @@Price", variables));
+            Assert.Equal("-5", EvalExpr.Evaluate("-@Qty", variables));
+            variables.Add("@QtyName", new CalrivexRtVariable("@QtyName", "NCHAR").SetValue("O'Brien (2)"));
+            Assert.Equal("O'Brien (2)!", EvalExpr.Evaluate("@QtyName + '!'", variables));
+            Assert.Equal("5 + O'Brien (2)", EvalExpr.TransVariable("@Qty + @QtyName", variables));
+            Assert.Equal("2.5 * 2", EvalExpr.TransGlobalVariable("@@Price * 2", variables));
             var names = EvalExpr.GetVariablesInString("@Qty + @@Price");
             Assert.Contains("@Qty", names.Cast<string>());
             Assert.Contains("@@Price", names.Cast<string>());
@@ -96,8 +104,8 @@ namespace EldaRo.Tests
             for (var i = 0; i < 50; i++)
             {
                 var value = int.Parse(EvalExpr.Evaluate("GETRANDOM(90,50)"));
-                Assert.InRange(value, 50, 89);
-                Assert.InRange(int.Parse(EvalExpr.Evaluate("GETRANDOM(250)")), 0, 99);
+                Assert.InRange(value, 50, 90);
+                Assert.InRange(int.Parse(EvalExpr.Evaluate("GETRANDOM(250)")), 0, 100);
             }
             Assert.Equal("0", EvalExpr.Evaluate("GETRANDOM()"));
         }

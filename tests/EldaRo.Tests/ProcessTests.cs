@@ -42,6 +42,10 @@ namespace EldaRo.Tests
   <PdSetVariables><Content>@Note=@Note + '!'</Content></PdSetVariables>
   <PdSetVariables><RunWhenFail>Y</RunWhenFail><Content>[[@ProcMessage]=[@Note + ' ' + @Total]]</Content></PdSetVariables>
 </Statements>]]></Script></Process>
+<Process id='Broken'><Name>Broken</Name><Script><![CDATA[<Statements>
+  <PdSetVariables><Content>[[@ProcMessage]=[(1+2]]</Content></PdSetVariables>
+  <PdSetVariables><Content>[[@ProcMessage]=['went on']]</Content></PdSetVariables>
+</Statements>]]></Script></Process>
 <Process id='External'><Name>External</Name><Class>EldaRo.Tests.RecordingProcessRunner</Class><Lib>EldaRo.Tests</Lib></Process>
 </Processes>";
 
@@ -84,6 +88,15 @@ namespace EldaRo.Tests
             Assert.False(runner.Run(Load("Tally"), "Qty=2"));
             Assert.Equal("small 7", runner.ProcessMessage);
             Assert.False(runner.ProcessResult);
+        }
+
+        [Fact]
+        public void A_statement_that_throws_fails_the_process()
+        {
+            var runner = new ProcessRunner();
+
+            Assert.False(runner.Run(Load("Broken"), ""));
+            Assert.Equal("Broken执行失败", runner.ProcessMessage);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace EldaRo.ExprFunctions.Functions
             var lnN = (loExpr2 == null) ? 0 : loExpr2.Expr.ValI();
 
             // With one argument, that argument becomes the upper bound, clamped to 0..100, and the
-            // lower bound is 0. So GETRANDOM(250) draws from 0 up to 100.
+            // lower bound is 0. So GETRANDOM(250) draws from 0 up to 100, both included.
             if (lnN == 0)
             {
                 lnN = lnM > 100 ? 100 : (lnM < 0 ? 0 : lnM);
@@ -37,8 +37,8 @@ namespace EldaRo.ExprFunctions.Functions
                 lnN = lnM;
                 lnM = lnX;
             }
-            // Random.Next with equal bounds returns that bound, so no arguments give 0.
-            return new Random().Next(lnM, lnN).ToString();
+            // Random.Next excludes its upper bound, so 1 is added to include it; no arguments give 0.
+            return new Random().Next(lnM, lnN + 1).ToString();
         }
     }
 }

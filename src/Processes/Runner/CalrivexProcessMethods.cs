@@ -175,6 +175,8 @@ namespace EldaRo.Processes.Runner
                         // code is not checked.
                         loProcess.WaitForExit(10 * 60 * 1000);
                     }
+                    // Releases the handle only; a program still running carries on.
+                    loProcess.Dispose();
                 }
                 catch (Exception e)
                 {

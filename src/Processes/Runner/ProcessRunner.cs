@@ -139,6 +139,8 @@ namespace EldaRo.Processes.Runner
                 catch (Exception ex)
                 {
                     LogHelper.LogError(typeof(ProcessRunner), ex);
+                    // A statement that throws fails the process like one that sets the result to 0.
+                    SetValue(PdStmtType.ProcResult.VariableName, "0", false);
                 }
 
                 // A false process result overrides a true return from the statement. lbResult can
