@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Security;
 using System.Xml;
 using EldaRo.ToolCommon.LogHelpers;
 using EldaRo.ToolCommon.StringModel;
@@ -84,11 +85,12 @@ namespace EldaRo.CalrivexBase
 
         public string ToXmlString(bool isFormat = true)
         {
-            // A leaf is written as <Name>Value</Name>. A node with children writes each child on
-            // its own line and ignores its own Value.
+            // A leaf is written as <Name>Value</Name>, its Value escaped as XML, or in the ";lt;"
+            // code form when isFormat is false. A node with children writes each child on its own
+            // line and ignores its own Value.
             if (Nodes.Count == 0)
                 return string.Format("<{0}>{1}</{0}>", Name,
-                    isFormat ? StringHelper.FormatXml2Code(Value) : StringHelper.FormatCode2Xml(Value));
+                    isFormat ? SecurityElement.Escape(Value) : StringHelper.FormatCode2Xml(Value));
             var lcFormat = "<{0}>\r\n{1}\r\n</{0}>";
             var lcResult = "";
             foreach (CalrivexXmlNode loNode in Nodes)

@@ -97,11 +97,10 @@ namespace EldaRo.CalrivexBase
 
         public string ToMappingString()
         {
-            // Because Op is " like " after parsing, these "like" comparisons only match a
-            // Condition built with Op "like" directly.
-            if (Op == "like" && Target.IndexOf('*') < 0)
+            // Op is " like " after parsing and may be "like" when built directly, so it is trimmed.
+            if (Op.Trim() == "like" && Target.IndexOf('*') < 0)
                 return "[" + Source + "]=[*" + Target + "*]";
-            if (Op == "=" || (Op == "like" && Target.IndexOf('*') >= 0))
+            if (Op == "=" || (Op.Trim() == "like" && Target.IndexOf('*') >= 0))
                 return "[" + Source + "]=[" + Target + "]";
             // For any other operator the operator is kept inside the target brackets. For example,
             // a>5 becomes [a]=[>5].

@@ -31,8 +31,10 @@ namespace EldaRo.CalrivexDataQuery
             for (var i = 0; i < dr.Table.Columns.Count; i++)
             {
                 var key = dr.Table.Columns[i].ColumnName.ToUpper().Trim();
-                // Every table column is written. Columns with no stored property receive "".
-                dr[key] = this[key];
+                // Columns with no stored property receive "" when they hold text; typed ones keep
+                // their value.
+                if (_htProperties.ContainsKey(key) || dr.Table.Columns[i].DataType == typeof(string))
+                    dr[key] = this[key];
             }
             dr.EndEdit();
 

@@ -43,7 +43,7 @@ namespace EldaRo.CalrivexDataQuery
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            return ColumnId.GetHashCode();
+            return StringHelper.UAndT(ColumnId).GetHashCode();
         }
 
 
@@ -156,7 +156,8 @@ namespace EldaRo.CalrivexDataQuery
         ///     Gets the type of the calrivex data.
         /// </summary>
         /// <value>The type of the calrivex data.</value>
-        public CalrivexDataType CalrivexDataType => _calrivexDataType ?? (_calrivexDataType = new CalrivexDataType(DataType));
+        public CalrivexDataType CalrivexDataType => _calrivexDataType != null && _calrivexDataType.TypeString == DataType
+            ? _calrivexDataType : (_calrivexDataType = new CalrivexDataType(DataType));
 
         #endregion
 

@@ -101,9 +101,8 @@ namespace EldaRo.CalrivexDataQuery
 					ColPrec = 0;
 					break;
  
-				// The lower-case names "string" and "decimal" match the option values from
-				// GetDataTypeSelectStr; "date" matches no case and falls back to the NCHAR
-				// default.
+				// The lower-case names "string", "decimal" and "date" match the option values
+				// from GetDataTypeSelectStr.
 				case "Character 1000":
 				case "NCHAR":
 				case "string":
@@ -120,6 +119,7 @@ namespace EldaRo.CalrivexDataQuery
 					break;
 
 				case "Date":
+				case "date":
 				case "Datetime":
 					DataType = "DATETIME";
 					// 18 is the length recorded for dates; CreateStr and SpDefinition emit only

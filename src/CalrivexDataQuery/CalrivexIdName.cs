@@ -63,9 +63,8 @@ namespace EldaRo.CalrivexDataQuery
 
 		public override int GetHashCode()
 		{
-			// Hashes the raw Id while Equals compares it upper-cased and trimmed, so ids differing
-			// only in case or padding compare equal yet hash differently.
-			return Id.GetHashCode();
+			// Hashes the Id upper-cased and trimmed, as Equals compares it.
+			return StringHelper.UAndT(Id).GetHashCode();
 		}
 
 		public override String ToString()

@@ -222,8 +222,8 @@ namespace EldaRo.CalrivexDataQuery
                 if (MyDataTable != null && Columns == null)
                 {
                     // The map is built once and cached until Columns is reset to null. Keys are
-                    // upper-cased names. Each value is a newly constructed column with no row
-                    // loaded.
+                    // upper-cased names. Each value is a column definition holding the column's
+                    // id, caption and data type.
                     Columns = new Hashtable();
                     var iColCount = MyDataTable.Columns.Count;
 
@@ -231,6 +231,9 @@ namespace EldaRo.CalrivexDataQuery
                     {
                         var sColName = MyDataTable.Columns[iCol].ColumnName;
                         var ptColumn = new CalrivexDataColumn();
+                        ptColumn.Set(cn.ColumnId, sColName);
+                        ptColumn.Set(cn.ColumnName, MyDataTable.Columns[iCol].Caption);
+                        ptColumn.Set(cn.DataType, CalrivexDataType.GetCalrivexDataTypeByType(MyDataTable.Columns[iCol].DataType).TypeString);
                         if (ptColumn != null)
                         {
                             Columns.Add(sColName.ToUpper(), ptColumn);
@@ -1483,7 +1486,7 @@ namespace EldaRo.CalrivexDataQuery
         {
             // Clone copies the schema only, with no rows.
             MyDataTable = poSource.CurrentTable.Clone();
-            poSource.CurrentTable.Constraints.Clear();
+            MyDataTable.Constraints.Clear();
             // The random name keeps the clone's table name distinct from the source's.
             MyDataTable.TableName = "T" + StringHelper.GetRandom();
         }
@@ -1531,8 +1534,9 @@ namespace EldaRo.CalrivexDataQuery
             catch (Exception e)
             {
                 // Failures are returned, not thrown, so callers must check whether the result is
-                // an Exception.
+                // an Exception. The temporary column is dropped so later calls can add it again.
                 loResult = e;
+                if (CurColumns.Contains("ABCDEFGHIJKLMNOPQRSTUVWXYZ")) CurColumns.Remove("ABCDEFGHIJKLMNOPQRSTUVWXYZ");
             }
 
             return loResult;

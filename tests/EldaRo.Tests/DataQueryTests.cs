@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -69,6 +70,8 @@ namespace EldaRo.Tests
             Assert.True(query.GoToRecordByFieldsAndValues("Code,Qty", "A,5"));
             Assert.Equal(1, query.RecNo);
             Assert.False(query.GoToRecordByFieldsAndValues("Code", "Z"));
+            Assert.True(query.GoToRecordByFieldsAndValues("Qty", "05"));
+            Assert.Equal("A", query.GetString("Code"));
             Assert.Equal("C", query.GoToRecordByString("c", "Code")["Code"]);
             query.GoTo(query.Rows[0]);
             Assert.Equal("B", query.GetString("Code"));
@@ -97,6 +100,8 @@ namespace EldaRo.Tests
             Assert.Equal(2, query.RecCount);
             Assert.Equal(24.25m, query.Compute("Sum", "Qty*Price", ""));
             Assert.IsAssignableFrom<Exception>(query.Compute("Sum", "Nothing*2", ""));
+            Assert.IsAssignableFrom<Exception>(query.Compute("Sum", "Qty", "Nothing > 1"));
+            Assert.Equal(8m, query.Compute("Sum", "Qty", ""));
         }
 
         [Fact]
@@ -148,6 +153,9 @@ namespace EldaRo.Tests
             Assert.Equal(9.5m, query.GetDecimal("Price"));
 
             query.AddPk("Code");
+            var clone = new CalrivexQuery();
+            clone.CloneFrom(query);
+            Assert.Empty(clone.CurrentTable.PrimaryKey);
             Assert.Throws<ConstraintException>(() => query.CopyRow());
         }
 
@@ -272,6 +280,7 @@ namespace EldaRo.Tests
             column.addToTable(definitions);
             Assert.Equal("Unit price", definitions.Rows[1][cn.ColumnName]);
 
+            definitions.Columns.Add("Width", typeof(int));
             var added = new CalrivexDataColumn();
             added.Set(cn.ColumnId, "NEW");
             added.addToTable(definitions);
@@ -296,6 +305,7 @@ namespace EldaRo.Tests
             var condition = Condition.ConvertFrom(text);
 
             Assert.Equal(new[] { source, op, target }, new[] { condition.Source, condition.Op, condition.Target });
+            if (op == " like ") Assert.Equal("[a]=[" + target + "]", condition.ToMappingString());
         }
 
         [Fact]
@@ -317,6 +327,7 @@ namespace EldaRo.Tests
             Assert.Equal("c", root.GetChildNode("B").GetChildValue("C"));
             Assert.Equal("<Root>\r\n<A>1 ;lt; 2</A>\r\n<B>\r\n<C>c</C>\r\n</B>\r\n</Root>", root.ToXmlString(false));
             Assert.Equal("1 < 2", CalrivexXmlNode.ParseGenericXml(root.ToXmlString(false)).GetChildValue("A"));
+            Assert.Equal("1 < 2", CalrivexXmlNode.ParseGenericXml(root.ToXmlString()).GetChildValue("A"));
 
             var message = "";
             root.GetChildNode("Missing", ref message, true);
@@ -337,6 +348,7 @@ namespace EldaRo.Tests
             Assert.Equal("", new CalrivexRtVariable("d", "Datetime").GetStringValue());
             Assert.Equal("2024-02-29 00:00:00", new CalrivexRtVariable("d", "Datetime").SetValue("2024-02-29").GetStringValue());
             Assert.Equal(new DateTime(1900, 1, 1), new CalrivexRtVariable("d", "Datetime").VarValue);
+            Assert.Equal("2024-02-29 00:00:00", new CalrivexRtVariable("d", "date").SetValue("2024-02-29").GetStringValue());
 
             var ids = new IdCollection();
             ids.Add(new CalrivexIdName("a1", "x"));
@@ -355,6 +367,7 @@ namespace EldaRo.Tests
             var idName = CalrivexIdName.FromFullString("A01:Widget");
             Assert.Equal("A01:Widget", idName.FullString);
             Assert.True(idName.Equals("a01"));
+            Assert.Contains(new CalrivexIdName(" a01", "Widget"), new HashSet<CalrivexIdName> { idName });
         }
     }
 }

@@ -93,7 +93,9 @@ namespace EldaRo.Tests
             Assert.True(session.GetRememberMe());
             Assert.Equal(new DateTimeOffset(2027, 1, 2, 3, 4, 5, TimeSpan.Zero), session.GetExpireTime());
             Assert.Null(Session().GetExpireTime());
-            Assert.Equal(new[] { "1|2" }, session.GetUserRoleIdList());
+            Assert.Equal(new[] { "1", "2" }, session.GetUserRoleIdList());
+            Assert.Equal(new[] { "admin", "user" }, session.GetUserRoles());
+            Assert.Equal(new[] { "admin", "user" }, session.GetUserRoleList());
             Assert.True(session.IsUser(new AppUser { Id = 7, TenantId = 2 }));
             Assert.False(session.IsUser(new AppUser { Id = 7, TenantId = null }));
             Assert.Throws<ArgumentNullException>(() => session.IsUser(null));

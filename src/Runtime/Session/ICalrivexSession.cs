@@ -127,16 +127,16 @@ namespace EldaRo.Runtime.Session
         {
             // Returns null when the claim is missing, whereas GetUserRoleList returns an empty
             // list in that case.
-            return session.GetClaim(CalrivexClaimTypes.UserRoles)?.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            return session.GetClaim(CalrivexClaimTypes.UserRoles)?.Value.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
         }
         public static IEnumerable<string> GetUserRoleList(this ICalrivexSession session)
         {
-            return session.GetClaim(CalrivexClaimTypes.UserRoles)?.Value?.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList()
+            return session.GetClaim(CalrivexClaimTypes.UserRoles)?.Value?.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList()
                 ?? new List<string>();
         }
         public static IEnumerable<string> GetUserRoleIdList(this ICalrivexSession session)
         {
-            return session.GetClaim(CalrivexClaimTypes.UserRoleIds)?.Value?.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList()
+            return session.GetClaim(CalrivexClaimTypes.UserRoleIds)?.Value?.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList()
                 ?? new List<string>();
         }
         public static int? GetUserType(this ICalrivexSession session)
