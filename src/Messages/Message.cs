@@ -238,7 +238,9 @@ namespace EldaRo.Messages
             }
             LogHelper.LogDebug(this, "SendMsg-" + msg.Id);
             // BeginInvoke runs the handlers asynchronously, so the loops do not wait for delivery.
-            SendMsg?.BeginInvoke(msg, null, null);
+            // It takes one target, so each subscribed handler is invoked on its own.
+            foreach (SendMsgEventHandle handler in SendMsg?.GetInvocationList() ?? new Delegate[0])
+                handler.BeginInvoke(msg, null, null);
         }
 
         /// <summary>

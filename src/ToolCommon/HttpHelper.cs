@@ -132,7 +132,7 @@ namespace EldaRo.ToolCommon
 
             try
             {
-                request = GenerateGetWebRequest(url, contentType);
+                request = GenerateGetWebRequest(url, dataStr, contentType);
 
                 if (!string.IsNullOrEmpty(authKey))
                 {
@@ -169,7 +169,7 @@ namespace EldaRo.ToolCommon
 
             try
             {
-                request = GenerateGetWebRequest(url, contentType);
+                request = GenerateGetWebRequest(url, dataStr, contentType);
                 if (dicHeader != null)
                 {
                     foreach (var keyValue in dicHeader)
@@ -209,7 +209,7 @@ namespace EldaRo.ToolCommon
 
             try
             {
-                request = GenerateGetWebRequest(url, contentType);
+                request = GenerateGetWebRequest(url, dataStr, contentType);
                 request = headerFunc(request);
                 result = GenerateWebResponse(request);
             }
@@ -259,8 +259,10 @@ namespace EldaRo.ToolCommon
             return req;
         }
 
-        private static HttpWebRequest GenerateGetWebRequest(string url, string contentType = null)
+        private static HttpWebRequest GenerateGetWebRequest(string url, string dataStr, string contentType = null)
         {
+            // A GET sends its data as the query string.
+            if (dataStr.IsNotEmpty()) url = url + (url.Contains("?") ? "&" : "?") + dataStr;
             GC.Collect();
             System.Net.ServicePoint servicePoint = System.Net.ServicePointManager.FindServicePoint(new Uri(url));
             servicePoint.ConnectionLimit = 50;

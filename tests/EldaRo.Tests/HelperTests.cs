@@ -121,6 +121,7 @@ namespace EldaRo.Tests
             Assert.Null("".GetModel<Box>());
             Assert.Null("{broken".GetModel<Box>());
             Assert.Equal("d", "{\"a\":{\"b\":5},\"c\":\"d\"}".GetObj<string>("c"));
+            Assert.Equal(5, "{\"n\":5}".GetObj<int>("n"));
             Assert.Equal("n", "{\"Name\":\"n\"}".GetObj<Box>().Name);
             Assert.Equal("r", "{\"success\":true,\"result\":{\"Name\":\"r\"}}".GetResultModel<Box>().Name);
             Assert.Equal("R", "{\"Success\":true,\"Result\":{\"Name\":\"R\"}}".GetResultModel<Box>(false).Name);
@@ -162,6 +163,11 @@ namespace EldaRo.Tests
             Assert.Equal("2", ((EldaRo.CalrivexDataQuery.CalrivexIdName)mapping.MappingToArrayList()[1]).Name);
             Assert.Equal(new[] { "x,y", "z", "w" }, "[x,y],z,[w]".StrToArray());
             Assert.Equal(1234.5m, "1,234.5x".ValD());
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal(1.5m, "1.5".ValD());
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.Equal("1", "x[1]y".SubstringSingle("[", "]"));
+            Assert.Equal(new[] { "a", "b" }, "(a)(b)".SubstringMultiple("(", ")"));
             Assert.Equal(-7, "-7.9".ValI());
             Assert.True("yes".StrToBool());
             Assert.False("no".StrToBool());

@@ -11,7 +11,8 @@ using Xunit;
 namespace EldaRo.Tests
 {
     /// <summary>
-    /// An HttpListener on 127.0.0.1 answers with what it received: method, body and three headers.
+    /// An HttpListener on 127.0.0.1 answers with what it received: method, body and query, and
+    /// three headers.
     /// The path /fail answers with status 500.
     /// </summary>
     public class HttpHelperTests : IDisposable
@@ -46,7 +47,7 @@ namespace EldaRo.Tests
                 }
                 var request = context.Request;
                 var body = new StreamReader(request.InputStream).ReadToEnd();
-                var answer = Encoding.UTF8.GetBytes(string.Join("|", request.HttpMethod, body,
+                var answer = Encoding.UTF8.GetBytes(string.Join("|", request.HttpMethod, body + request.Url.Query,
                     request.Headers["Authorization"], request.Headers["CallBackUrl"], request.Headers["X-Trace"]));
                 context.Response.StatusCode = request.Url.AbsolutePath == "/fail" ? 500 : 200;
                 context.Response.OutputStream.Write(answer, 0, answer.Length);
@@ -73,6 +74,7 @@ namespace EldaRo.Tests
             Assert.Equal("GET||Bearer a2V5|aHR0cDovL2Ni|", (_url + "orders").RequestGet("", "key", "http://cb"));
             Assert.Equal("GET||Bearer azI=||dA==", (_url + "orders").RequestGet("", new Dictionary<string, string> { { "Authorization", "k2" }, { "X-Trace", "t" } }));
             Assert.Equal("GET||||", (_url + "fail").RequestGet("", r => r));
+            Assert.Equal("GET|?a=1&b=2|||", (_url + "orders?a=1").RequestGet("b=2", r => r));
             Assert.Equal("POST|x|||", (_url + "fail").RequestPost("x", r => r));
         }
     }

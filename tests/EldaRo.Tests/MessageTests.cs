@@ -39,6 +39,7 @@ namespace EldaRo.Tests
         {
             ThreadPool.SetMinThreads(32, 32);
             MsgListener<PlainMessage>.SendMsg += m => Plain.Enqueue(m.Content);
+            MsgListener<PlainMessage>.SendMsg += m => Plain.Enqueue("second " + m.Content);
             MsgListener<TrackedMessage>.SendMsg += m => Tracked.Enqueue(m.Content);
         }
 
@@ -54,7 +55,7 @@ namespace EldaRo.Tests
 
             listener.AddSendMsg(new PlainMessage("hello"));
 
-            Assert.True(WaitFor(() => Plain.Contains("hello"), 5000));
+            Assert.True(WaitFor(() => Plain.Contains("hello") && Plain.Contains("second hello"), 5000));
             Thread.Sleep(1500);
             Assert.Equal(1, Plain.Count(c => c == "hello"));
         }

@@ -109,7 +109,8 @@ namespace EldaRo.ToolCommon.FileHelpers
 
                 // Bytes that do not decode as an image throw here and end in the "error@" result.
                 using (MemoryStream ms = new MemoryStream(arr))
-                    Image.FromStream(ms).Save(folderPath + fileName);
+                using (Image image = Image.FromStream(ms))
+                    image.Save(folderPath + fileName, ImageFormat.Png);
 
                 reInfo = filePath + fileName;
             }
@@ -223,7 +224,7 @@ namespace EldaRo.ToolCommon.FileHelpers
                     if (i.Length > 1024 * size)
                     {
                         flag -= 10;
-                        CompressImage(sFile, dFile, flag, size, false);
+                        return CompressImage(sFile, dFile, flag, size, false);
                     }
                 }
                 else
@@ -256,6 +257,7 @@ namespace EldaRo.ToolCommon.FileHelpers
             if (sfsc && fileStream.Length < size * 1024)
             {
                 iSource.Save(dFile);
+                iSource.Dispose();
                 return true;
             }
             ImageFormat tFormat = iSource.RawFormat;
@@ -315,7 +317,7 @@ namespace EldaRo.ToolCommon.FileHelpers
                     if (i.Length > 1024 * size)
                     {
                         flag -= 10;
-                        CompressImage(fileStream, dFile, flag, size, false);
+                        return CompressImage(fileStream, dFile, flag, size, false);
                     }
                 }
                 else

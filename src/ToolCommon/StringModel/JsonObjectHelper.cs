@@ -3,6 +3,7 @@ using System.Dynamic;
 using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using EldaRo.ToolCommon.LogHelpers;
 
@@ -113,14 +114,13 @@ namespace EldaRo.ToolCommon.StringModel
             try
             {
                 ExpandoObjectConverter converter = new ExpandoObjectConverter();
-                // The text is parsed as an expando even when no key is given, so input that is not
-                // a JSON object (an array, for example) throws here and is logged instead of
-                // reaching the typed parse below.
-                ExpandoObject data = JsonConvert.DeserializeObject<ExpandoObject>(source, converter);
                 if (string.IsNullOrEmpty(key))
                     return JsonConvert.DeserializeObject<T>(source);
-                else
-                    return (T)(object)data.GetValue(key);
+                // Only a lookup by key parses the text as an expando.
+                ExpandoObject data = JsonConvert.DeserializeObject<ExpandoObject>(source, converter);
+                // Whole numbers come back as long, so a value that is not already a T is converted.
+                object value = data.GetValue(key);
+                return value == null || value is T ? (T)value : JToken.FromObject(value).ToObject<T>();
             }
             catch (Exception e)
             {

@@ -36,7 +36,7 @@ namespace EldaRo.ToolCommon.StringModel
         {
             if (first == null) { first = new Hashtable(); }
             if (second == null) { return first; }
-            foreach (string item in second.Keys)
+            foreach (object item in second.Keys)
             {
                 if (first.ContainsKey(item))
                 {

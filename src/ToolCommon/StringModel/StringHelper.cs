@@ -83,13 +83,13 @@ namespace EldaRo.ToolCommon.StringModel
 
         public static string SubstringSingle(this string source, string startStr, string endStr)
         {
-            Regex rg = new Regex("(?<=(" + startStr + "))[.\\s\\S]*?(?=(" + endStr + "))", RegexOptions.Multiline | RegexOptions.Singleline);
+            Regex rg = new Regex("(?<=(" + Regex.Escape(startStr) + "))[.\\s\\S]*?(?=(" + Regex.Escape(endStr) + "))", RegexOptions.Multiline | RegexOptions.Singleline);
             return rg.Match(source).Value;
         }
 
         public static List<string> SubstringMultiple(this string source, string startStr, string endStr)
         {
-            Regex rg = new Regex("(?<=(" + startStr + "))[.\\s\\S]*?(?=(" + endStr + "))", RegexOptions.Multiline | RegexOptions.Singleline);
+            Regex rg = new Regex("(?<=(" + Regex.Escape(startStr) + "))[.\\s\\S]*?(?=(" + Regex.Escape(endStr) + "))", RegexOptions.Multiline | RegexOptions.Singleline);
             MatchCollection mc = rg.Matches(source);
             List<string> rStrList = new List<string>();
             foreach (Match item in mc)
@@ -103,15 +103,15 @@ namespace EldaRo.ToolCommon.StringModel
         {
             if (_random == null)
             {
-                _random = new Random(10000000);
+                _random = new Random(GetRandomSeed());
             }
             return "R" + _random.Next(10000000, 99999999).ToString();
         }
         public static int GetRandomSeed()
         {
             byte[] bytes = new byte[4];
-            System.Security.Cryptography.RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(bytes);
+            using (System.Security.Cryptography.RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+                rng.GetBytes(bytes);
             return BitConverter.ToInt32(bytes, 0);
         }
 
@@ -221,8 +221,12 @@ namespace EldaRo.ToolCommon.StringModel
             {
                 appendStr = "-0";
             }
+            else if (appendStr.Trim('+', '-', '.') == "")
+            {
+                appendStr = "0";
+            }
 
-            return Convert.ToDecimal(appendStr);
+            return Convert.ToDecimal(appendStr, System.Globalization.CultureInfo.InvariantCulture);
         }
         public static bool ValB(this int i)
         {
