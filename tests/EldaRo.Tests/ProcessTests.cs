@@ -77,6 +77,7 @@ namespace EldaRo.Tests
             Assert.True(runner.Run(Load("Tally"), "Qty=5"));
             Assert.Equal("16", runner.GetValue("@Total"));
             Assert.Equal("big! 16", runner.ProcessMessage);
+            Assert.Equal("bi", runner.Evaluate("SUBSTR(@Note,0,2)"));
             Assert.True(runner.ProcessResult);
         }
 

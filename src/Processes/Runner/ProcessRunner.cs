@@ -215,9 +215,10 @@ namespace EldaRo.Processes.Runner
                         loObject.ElementType = ExprElements.Value;
                     }
                 }
-                else if (loObject.ElementType == ExprElements.Expression || loObject.ElementType == ExprElements.Unknown)
+                else if (loObject.ElementType == ExprElements.Expression || loObject.ElementType == ExprElements.Unknown || loObject.ElementType == ExprElements.Function)
                 {
-                    // Sub-expressions and unknown nodes are searched recursively for variables.
+                    // Sub-expressions, function arguments and unknown nodes are searched
+                    // recursively for variables.
                     TransProcessVariables(loObject);
                 }
             }
