@@ -98,22 +98,8 @@ namespace EldaRo.Expr
         /// </summary>
         public static string Evaluate(string exprStr)
         {
-            string retValue = exprStr;
-            try
-            {
-                ExprObject oExpr = new ExprObject(exprStr, ExprElements.Expression);
-                // Passing true makes Parse rethrow, and the catch below turns that into the
-                // unchanged input.
-                if (EvalExpr.Parse(oExpr, true))
-                {
-                    retValue = EvalExpr.Evaluate(oExpr);
-                }
-            }
-            catch (Exception)
-            {
-                // ignored
-            }
-            return retValue;
+            // With no variables, no node is replaced.
+            return Evaluate(exprStr, new Hashtable());
         }
 
         public static string Evaluate(string exprStr, Hashtable variableValueDic)
@@ -124,6 +110,8 @@ namespace EldaRo.Expr
             try
             {
                 ExprObject oExpr = new ExprObject(exprStr, ExprElements.Expression);
+                // Passing true makes Parse rethrow, and the catch below turns that into the
+                // unchanged input.
                 if (EvalExpr.Parse(oExpr, true))
                 {
                     TransVariable(oExpr, variableValueDic);
