@@ -101,8 +101,7 @@ namespace EldaRo.CalrivexBase
             if (laVariable.Length > 0) lcVarName = StringHelper.UAndT(laVariable[0]);
             if (laVariable.Length > 1) lcVarType = laVariable[1];
             if (laVariable.Length > 2) loValue = laVariable[2];
-            var v = new CalrivexRtVariable(lcVarName, lcVarType).SetValue(loValue);
-            return v;
+            return new CalrivexRtVariable(lcVarName, lcVarType).SetValue(loValue);
         }
 
         public static string Variable2Str(CalrivexRtVariable v)

@@ -791,8 +791,6 @@ namespace EldaRo.CalrivexDataQuery
         {
             var oldRecNo = CurrentIndex;
 
-            var fieldArray = StringHelper.StrToArray(pcFields, ",");
-            var valueArray = StringHelper.StrToArray(pcValues, ",");
             var found = false;
             // The scan starts at the first visible row. The return value is true whenever any row
             // matches, and the cursor stays on the first match.

@@ -303,7 +303,7 @@ namespace EldaRo.Expr
                 // Counts months from year zero to carry across years: March 2021 plus 11 months is
                 // 24252 + 2 + 11 = 24265, giving year 2022 and month 2.
                 int mmtotal = datetime.Year * 12 + datetime.Month - 1 + num;
-                yy = (int)(mmtotal / 12);
+                yy = mmtotal / 12;
                 mm = mmtotal - yy * 12 + 1;
             }
             else
@@ -419,7 +419,7 @@ namespace EldaRo.Expr
                 _functions = new IdCollection();
             }
 
-            CalrivexFunction oFunction = (CalrivexFunction)(object)_functions[functionIdentifier];
+            CalrivexFunction oFunction = (CalrivexFunction)_functions[functionIdentifier];
 
             if (oFunction == null)
             {

@@ -88,7 +88,7 @@ namespace EldaRo.Expr
             {
                 // Only nodes typed as Operator are looked up, with the node text used as the
                 // operator Id key.
-                retValue = (ExprOperator)(object)EvalExpr.Operators[Expr];
+                retValue = (ExprOperator)EvalExpr.Operators[Expr];
             }
             return retValue;
         }

@@ -325,7 +325,7 @@ namespace EldaRo.Messages
         {
             if (_reSendMsg.ContainsKey(msgId))
             {
-                _reSendMsg.TryRemove(msgId, out var msg);
+                _reSendMsg.TryRemove(msgId, out _);
                 // The lock is taken only to read the waiting count for the log line.
                 lock (_messages)
                 {

@@ -19,7 +19,7 @@ namespace EldaRo.ToolCommon
         public static string RequestPost(this string url, string dataStr,string authKey=null,string callBackUrl="", string contentType=null)
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = 512;
-            var result = (string)null;
+            string result = null;
             HttpWebRequest request = null;
 
             try
@@ -58,7 +58,7 @@ namespace EldaRo.ToolCommon
         public static string RequestPost(this string url, string dataStr, Dictionary<string,string>dicHeader, string contentType = null)
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = 512;
-            var result = (string)null;
+            string result = null;
             HttpWebRequest request = null;
 
             try
@@ -100,7 +100,7 @@ namespace EldaRo.ToolCommon
         public static string RequestPost(this string url, string dataStr, Func<HttpWebRequest,HttpWebRequest> headerFunc, string contentType = null)
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = 512;
-            var result = (string)null;
+            string result = null;
             HttpWebRequest request = null;
 
             try
@@ -127,7 +127,7 @@ namespace EldaRo.ToolCommon
         public static string RequestGet(this string url, string dataStr, string authKey = null, string callBackUrl = "", string contentType = null)
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = 512;
-            var result = (string)null;
+            string result = null;
             HttpWebRequest request = null;
 
             try
@@ -164,7 +164,7 @@ namespace EldaRo.ToolCommon
         public static string RequestGet(this string url, string dataStr, Dictionary<string, string> dicHeader, string contentType = null)
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = 512;
-            var result = (string)null;
+            string result = null;
             HttpWebRequest request = null;
 
             try
@@ -204,7 +204,7 @@ namespace EldaRo.ToolCommon
         public static string RequestGet(this string url, string dataStr, Func<HttpWebRequest, HttpWebRequest> headerFunc, string contentType = null)
         {
             System.Net.ServicePointManager.DefaultConnectionLimit = 512;
-            var result = (string)null;
+            string result = null;
             HttpWebRequest request = null;
 
             try

@@ -155,7 +155,7 @@ namespace EldaRo.Runtime.Session
         {
             // Convert.ChangeType cannot make a DateTimeOffset, so the claim's text is parsed.
             var value = GetClaimValue(session, CalrivexClaimTypes.ExpireTime);
-            return value == "" ? (DateTimeOffset?)null : DateTimeOffset.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            return value == "" ? null : DateTimeOffset.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
