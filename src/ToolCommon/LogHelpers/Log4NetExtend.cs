@@ -23,8 +23,8 @@ namespace EldaRo.ToolCommon.LogHelpers
         public static void EngineFormat(this log4net.ILog log, string message, params object[] args)
         {
             AddEngineLevel(log);
-            var reuslt = String.Format(message, args);
-            log.Logger.Log(MethodBase.GetCurrentMethod().DeclaringType, EngineLevel, reuslt, null);
+            var result = String.Format(message, args);
+            log.Logger.Log(MethodBase.GetCurrentMethod().DeclaringType, EngineLevel, result, null);
         }
     }
 }
